@@ -14,7 +14,7 @@ namespace Quarevan.Live
 		public WMEncoder encoder;
 		private System.Windows.Forms.Panel Panel_Postview;
 		private Sources mySources;
-		private Settings mySettings;
+		private VideoSettings mySettings;
 		private System.Threading.Timer adTimer;
 		private System.Threading.Timer restartTimer;
 		private System.Threading.Timer statTimer;
@@ -455,6 +455,51 @@ namespace Quarevan.Live
 			}
 		}
 
+		private void Encode()
+		{
+			if(encoder.RunState != WMENC_ENCODER_STATE.WMENC_ENCODER_RUNNING){
+				IWMEncSourceGroup group = Sources.SourceGroup(encoder);
+				WMEncProfile2 profile = new WMEncProfile2();
+				profile.LoadFromFile(Convert.ToString(Application.UserAppDataRegistry.GetValue("Profile", "default.prx")));
+				group.set_Profile(profile);
+				encoder.DisplayInfo.Title = Convert.ToString(Application.UserAppDataRegistry.GetValue("Title"));
+				encoder.DisplayInfo.Description = Convert.ToString(Application.UserAppDataRegistry.GetValue("Description"));
+				IWMEncPushDistribution push = (IWMEncPushDistribution)encoder.Broadcast;
+				push.ServerName = "live.quarevan.com";
+				push.PublishingPoint = Convert.ToString(Application.UserAppDataRegistry.GetValue("UserName"));
+				WMEncDataView view = new WMEncDataView();
+				int cookie = ((IWMEncVideoSource2)group.get_Source(WMENC_SOURCE_TYPE.WMENC_VIDEO, 0)).PostviewCollection.Add(view);
+				view.SetViewProperties(cookie, (int)Panel_Postview.Handle);
+				encoder.Start();
+				view.StartView(cookie);
+				this.Start.Text = "Stop";
+				(this.menuItem8).Text = "Stop Broadcast";
+				this.groupBox1.Text = "Online";
+				this.ViewBroadcast.Enabled = true;
+				this.LaunchMap.Enabled = true;
+				(this.menuItem10).Enabled = true;
+				(this.menuItem9).Enabled = true;
+				adTimer = new System.Threading.Timer(new System.Threading.TimerCallback( this.Fire_Ad ), encoder, 1000, 1000);
+				statTimer = new System.Threading.Timer(new System.Threading.TimerCallback( this.Fire_StatUpdate ), null, 0, 10000);
+			}else{
+				encoder.Stop();
+				foreach(System.Threading.Timer timer in new System.Threading.Timer[] {adTimer, restartTimer, statTimer}){
+					if(timer != null){
+						timer.Dispose();
+					}
+				}
+				adTimer = null;
+				restartTimer = null;
+				statTimer = null;
+				adTimeTracker = -1;
+				restartTracker = -1;
+				countdownLbl.Text = "";
+				this.Start.Text = "Start";
+				(this.menuItem8).Text = "Start Broadcast";
+				this.groupBox1.Text = "Not online";
+			}
+		}
+
 		public String GetTime(){
 			HttpWebRequest httpWebRequest = (HttpWebRequest)HttpWebRequest.Create("http://live.quarevan.com/time.htm");
 			HttpWebResponse httpWebReponse = (HttpWebResponse)httpWebRequest.GetResponse();   
@@ -487,8 +532,9 @@ namespace Quarevan.Live
 				this.adTime = Convert.ToInt32(GetTime())/1000;
 				this.restartTime = 20;
 				encoder = new WMEncoderClass();
+				encoder.OnAcquireCredentials += new _IWMEncoderEvents_OnAcquireCredentialsEventHandler(this.encoder_OnAcquireCredentials);
 				mySources = new Sources();
-				mySettings = new Settings();
+				mySettings = new VideoSettings();
 			}else{
 				DialogResult check = MessageBox.Show("This application's version is out of date. Click 'Ok' to download the latest version");
 				if(check == DialogResult.OK){
