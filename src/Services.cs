@@ -1,6 +1,7 @@
 // Client proxies of the program's web services on live.quarevan.com, in the form wsdl.exe writes them.
 namespace Quarevan.Live.Services.User
 {
+	[System.Web.Services.WebServiceBindingAttribute(Name="UserSoap", Namespace="http://tempuri.org/")]
 	public class User : System.Web.Services.Protocols.SoapHttpClientProtocol
 	{
 		public User()
@@ -26,6 +27,7 @@ namespace Quarevan.Live.Services.User
 
 namespace Quarevan.Live.Services.PublishingPoint
 {
+	[System.Web.Services.WebServiceBindingAttribute(Name="PublishingPointSoap", Namespace="http://tempuri.org/")]
 	public class PublishingPoint : System.Web.Services.Protocols.SoapHttpClientProtocol
 	{
 		public PublishingPoint()
@@ -49,6 +51,7 @@ namespace Quarevan.Live.Services.PublishingPoint
 
 namespace Quarevan.Live.Services.PubStats
 {
+	[System.Web.Services.WebServiceBindingAttribute(Name="PubStatsSoap", Namespace="http://tempuri.org/")]
 	public class PubStats : System.Web.Services.Protocols.SoapHttpClientProtocol
 	{
 		public PubStats()

@@ -28,9 +28,6 @@ namespace Quarevan.Live.Tests
 		// The form as Live() makes it, less the profile check, then loaded as Application.Run loads it.
 		static Live Build()
 		{
-			foreach(string name in Application.UserAppDataRegistry.GetValueNames()){
-				Application.UserAppDataRegistry.DeleteValue(name);
-			}
 			Console.SetOut(output = new StringWriter());
 			Live live = (Live)FormatterServices.GetUninitializedObject(typeof(Live));
 			typeof(Form).GetConstructor(Type.EmptyTypes).Invoke(live, null);
@@ -42,7 +39,8 @@ namespace Quarevan.Live.Tests
 			return live;
 		}
 
-		// Runs the handler and answers the dialogs it opens, in order, from a timer as a user would.
+		// Runs the handler and answers the dialogs it opens, in order, from a timer as a user would
+		// (each answer posted, as Mono does not tick a timer again while its Tick runs).
 		static void Answer(Live live, string handler, params Func<Form, Action>[] steps)
 		{
 			int next = 0;
@@ -50,10 +48,11 @@ namespace Quarevan.Live.Tests
 			timer.Interval = 100;
 			timer.Tick += delegate {
 				for(int i = Application.OpenForms.Count - 1; i >= 0 && next < steps.Length; i--){
-					Action act = Application.OpenForms[i].Visible ? steps[next](Application.OpenForms[i]) : null;
+					Form form = Application.OpenForms[i];
+					Action act = form.Visible ? steps[next](form) : null;
 					if(act != null){
 						next++;
-						act();
+						form.BeginInvoke(act);
 						break;
 					}
 				}
@@ -118,6 +117,112 @@ namespace Quarevan.Live.Tests
 			CrcStream crc = new CrcStream(new MemoryStream(Encoding.ASCII.GetBytes("123456789")));
 			Assert.Equal("123456789", new StreamReader(crc).ReadToEnd());
 			Assert.Equal("CBF43926", crc.ReadCrc.ToString("X8"));
+		}
+
+		[Fact]
+		public void LoginChecksTheUserWithTheServer()
+		{
+			foreach(string name in Application.UserAppDataRegistry.GetValueNames()){
+				Application.UserAppDataRegistry.DeleteValue(name);
+			}
+			Live live = Build();
+			Answer(live, "menuItem2_Click", Click("OK", "Email=anna@example.com", "Password=wrong"), Message, Click("Cancel"));
+			Assert.Equal("The email or password is wrong.", message);
+			Assert.True(Control(live, "Login").Enabled);
+			Assert.False(Control(live, "Start").Enabled);
+			Assert.Null(Application.UserAppDataRegistry.GetValue("Email"));
+			Answer(live, "menuItem2_Click", Click("OK", "Email=anna@example.com", "Password=secret"));
+			Assert.Equal("Logged in as: anna@example.com", Control(live, "statusBar1").Text);
+			Assert.False(Control(live, "Login").Enabled);
+			Assert.True(Control(live, "Start").Enabled);
+			Assert.Equal("anna", Application.UserAppDataRegistry.GetValue("UserName"));
+			Assert.Equal("6b860a36-870a-5d61-9002-e4c7e4951e75", Application.UserAppDataRegistry.GetValue("UserGuid"));
+		}
+
+		[Fact]
+		public void StartAndStopBroadcast()
+		{
+			Application.UserAppDataRegistry.DeleteValue("Profile", false);
+			Live live = LoggedIn();
+			Answer(live, "menuItem8_Click", Click("Cancel"), Click("OK", "TitleBox=Evening news", "DescriptionBox=From the studio"));
+			Assert.Contains("encoder: start profile=Low audio=Line In video=USB Camera title=Evening news description=From the studio push=live.quarevan.com/anna user=live_stream", output.ToString());
+			Assert.Equal("Stop", Control(live, "Start").Text);
+			Assert.Equal("Online", Control(live, "groupBox1").Text);
+			Assert.True(Control(live, "ViewBroadcast").Enabled && Control(live, "LaunchMap").Enabled);
+			Call(live, "menuItem8_Click", null, EventArgs.Empty);
+			Assert.EndsWith("encoder: stop\n", output.ToString());
+			Assert.Equal("Start", Control(live, "Start").Text);
+			Assert.Equal("Not online", Control(live, "groupBox1").Text);
+		}
+
+		[Fact]
+		public void AdBreakCountsDownAndPlaysWhileLive()
+		{
+			Live live = LoggedIn();
+			WMEncoder encoder = (WMEncoder)Get(live, "encoder");
+			Call(live, "Fire_Ad", encoder);
+			StartBroadcast(live);
+			((System.Threading.Timer)Get(live, "adTimer")).Change(-1, -1);
+			Call(live, "Fire_Ad", encoder);
+			Call(live, "Fire_Ad", encoder);
+			Assert.Equal("Next Ad: 2", Control(live, "countdownLbl").Text);
+			Assert.DoesNotContain("encoder: script", output.ToString());
+			Call(live, "Fire_Ad", encoder);
+			Call(live, "Fire_Ad", encoder);
+			Call(live, "Fire_Ad", encoder);
+			Assert.Contains("encoder: script 0 EVENT AdBreak1\nencoder: script 0 OPENEVENT AdBreak1\n", output.ToString());
+			Assert.Equal("Ad Playing: 20", Control(live, "countdownLbl").Text);
+			((System.Threading.Timer)Get(live, "restartTimer")).Change(-1, -1);
+			System.Threading.Thread.Sleep(200);
+			Set(live, "restartTracker", 0);
+			Call(live, "Fire_Restart", encoder);
+			Assert.Equal("Next Ad: -1", Control(live, "countdownLbl").Text);
+			Assert.NotNull(Get(live, "adTimer"));
+			Call(live, "menuItem8_Click", null, EventArgs.Empty);
+		}
+
+		[Fact]
+		public void ViewerCountsComeFromTheServer()
+		{
+			Live live = LoggedIn();
+			new Services.PublishingPoint.PublishingPoint().Delete("6b860a36-870a-5d61-9002-e4c7e4951e75");
+			Visit("anna");
+			Visit("anna");
+			Assert.Equal(202, Counts(live));
+			Call(live, "menuItem10_Click", null, EventArgs.Empty);
+			Assert.Equal(2, Counts(live));
+		}
+
+		[Fact]
+		public void BroadcastQualityPicksTheProfile()
+		{
+			Live live = LoggedIn();
+			Answer(live, "menuItem3_Click", Click("OK", "High"), Message);
+			Assert.Equal("default3.prx", Application.UserAppDataRegistry.GetValue("Profile"));
+			Assert.True(live.IsDisposed);
+			live = LoggedIn();
+			StartBroadcast(live);
+			Assert.Contains("encoder: start profile=High ", output.ToString());
+			Call(live, "menuItem8_Click", null, EventArgs.Empty);
+		}
+
+		[Fact]
+		public void AudioVideoPicksTheDevices()
+		{
+			Live live = LoggedIn();
+			Answer(live, "menuItem5_Click", Click("OK", "Video=Capture Card"));
+			StartBroadcast(live);
+			Assert.Contains(" audio=Line In video=Capture Card ", output.ToString());
+			Call(live, "menuItem8_Click", null, EventArgs.Empty);
+		}
+
+		[Fact]
+		public void ClosingDeletesThePublishingPoint()
+		{
+			Live live = LoggedIn();
+			Visit("anna");
+			Call(live, "Live_Closing", null, new CancelEventArgs());
+			Assert.Equal(0, Counts(live));
 		}
 
 		[Fact]
