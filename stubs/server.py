@@ -1,8 +1,7 @@
 #!/usr/bin/env python3
-"""Stand-in for the program's server (live.quarevan.com and its pages): the version and ad-time pages,
-the viewer pages that count viewers, and the User, PublishingPoint and PubStats SOAP services.
-The program reaches it as its HTTP proxy (http_proxy=http://127.0.0.1:PORT), so it routes on the path
-of any host. Users come from users.txt beside it, one "email password username" a line."""
+"""Stand-in for the program's server: version.htm, time.htm, the viewer pages /live/NAME.htm (each visit
+is one more viewer) and the User, PublishingPoint and PubStats SOAP services. The program reaches it as
+its HTTP proxy, so it routes on the path, any host. Users: users.txt, "email password username" lines."""
 import argparse, os, threading, uuid
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import urlsplit
@@ -11,57 +10,51 @@ from xml.sax.saxutils import escape
 
 args = argparse.ArgumentParser()
 args.add_argument('port', nargs='?', type=int, default=8080)
-args.add_argument('--release', default='0.5', help='the release that version.htm announces')
-args.add_argument('--ad-time', default='600000', help='ms to the next ad, as time.htm gives it')
+args.add_argument('--release', default='0.5')
+args.add_argument('--ad-time', default='600000')
 options = args.parse_args()
 
-users = {}  # guid -> (email, password, username)
-with open(os.path.join(os.path.dirname(os.path.abspath(__file__)), 'users.txt')) as f:
-    for line in f:
-        if line.strip():
-            email, password, username = line.split()
-            users[str(uuid.uuid5(uuid.NAMESPACE_URL, email))] = (email, password, username)
-points = {}  # username -> {'current': n, 'peak': n}
+users = {}  # guid -> [email, password, username]
+for line in open(os.path.join(os.path.dirname(os.path.abspath(__file__)), 'users.txt')):
+    if line.strip():
+        users[str(uuid.uuid5(uuid.NAMESPACE_URL, line.split()[0]))] = line.split()
+points = {}  # username -> [current, peak]
 lock = threading.Lock()
 
 
 def point(guid):
-    return points.setdefault(users[guid][2], {'current': 0, 'peak': 0}) if guid in users else {'current': 0, 'peak': 0}
+    return points.setdefault(users[guid][2], [0, 0]) if guid in users else [0, 0]
 
 
-def authenticate(email, password):
+def authenticate(p):
     for guid, user in users.items():
-        if user[:2] == (email, password):
+        if user[:2] == [p['email'], p['password']]:
             return '<Guid>%s</Guid><UserName>%s</UserName>' % (guid, escape(user[2]))
 
 
-def restart(guid):
-    point(guid)['current'] = 0
+def restart(p):
+    point(p['guid'])[0] = 0
 
 
-def delete(guid):
-    if guid in users:
-        points.pop(users[guid][2], None)
+def delete(p):
+    if p['guid'] in users:
+        points.pop(users[p['guid']][2], None)
 
 
 METHODS = {
-    'Authenticate': lambda p: authenticate(p.get('email'), p.get('password')),
-    'Restart': lambda p: restart(p.get('guid')),
-    'Delete': lambda p: delete(p.get('guid')),
-    'GetCurrentUsers': lambda p: point(p.get('guid'))['current'],
-    'GetPeakUsers': lambda p: point(p.get('guid'))['peak'],
+    'Authenticate': authenticate,
+    'Restart': restart,
+    'Delete': delete,
+    'GetCurrentUsers': lambda p: point(p['guid'])[0],
+    'GetPeakUsers': lambda p: point(p['guid'])[1],
 }
-
-
-def local(tag):
-    return tag.rsplit('}', 1)[-1]
 
 
 class Handler(BaseHTTPRequestHandler):
     protocol_version = 'HTTP/1.1'
 
-    def answer(self, status, body, kind='text/html'):
-        body = body.encode()
+    def answer(self, body, kind='text/html', status=200):
+        body = str(body).encode()
         self.send_response(status)
         self.send_header('Content-Type', kind)
         self.send_header('Content-Length', str(len(body)))
@@ -70,31 +63,29 @@ class Handler(BaseHTTPRequestHandler):
 
     def do_GET(self):
         path = urlsplit(self.path).path
-        if path == '/version.htm':
-            return self.answer(200, options.release)
-        if path == '/time.htm':
-            return self.answer(200, options.ad_time)
-        if path.startswith('/live/') and path.endswith('.htm'):
-            name = path[len('/live/'):-len('.htm')]
-            with lock:
-                counts = points.setdefault(name, {'current': 0, 'peak': 0})
-                counts['current'] += 1
-                counts['peak'] = max(counts['peak'], counts['current'])
-            return self.answer(200, '<html><body><h1>%s is live</h1></body></html>' % escape(name))
-        self.answer(404, 'not found')
+        if path in ('/version.htm', '/time.htm'):
+            return self.answer(options.release if path == '/version.htm' else options.ad_time)
+        if not (path.startswith('/live/') and path.endswith('.htm')):
+            return self.answer('not found', status=404)
+        name = path[6:-4]
+        with lock:
+            counts = points.setdefault(name, [0, 0])
+            counts[0] += 1
+            counts[1] = max(counts)
+        self.answer('<html><body><h1>%s is live</h1></body></html>' % escape(name))
 
     def do_POST(self):
-        body = ElementTree.fromstring(self.rfile.read(int(self.headers.get('Content-Length', 0))))
-        call = next(e for e in body.iter() if local(e.tag) == 'Body')[0]
-        method = local(call.tag)
+        envelope = ElementTree.fromstring(self.rfile.read(int(self.headers['Content-Length'])))
+        call = next(e for e in envelope.iter() if e.tag.endswith('}Body'))[0]
+        space, method = call.tag[1:].split('}')
         if method not in METHODS:
-            return self.answer(500, 'unknown method ' + method)
+            return self.answer('unknown method ' + method, status=500)
         with lock:
-            result = METHODS[method]({local(e.tag): e.text or '' for e in call})
+            result = METHODS[method]({e.tag.split('}')[-1]: e.text or '' for e in call})
         inner = '' if result is None else '<%sResult>%s</%sResult>' % (method, result, method)
-        self.answer(200, '<?xml version="1.0" encoding="utf-8"?><soap:Envelope xmlns:soap="http://schemas.xmlsoap.org/soap/envelope/">'
-                    '<soap:Body><%sResponse xmlns="%s">%s</%sResponse></soap:Body></soap:Envelope>'
-                    % (method, call.tag[1:].split('}')[0] if '}' in call.tag else '', inner, method), 'text/xml; charset=utf-8')
+        self.answer('<?xml version="1.0" encoding="utf-8"?><soap:Envelope xmlns:soap="http://schemas.xmlsoap.org/soap/envelope/">'
+                    '<soap:Body><%sResponse xmlns="%s">%s</%sResponse></soap:Body></soap:Envelope>' % (method, space, inner, method),
+                    'text/xml; charset=utf-8')
 
 
 print('server stand-in on 127.0.0.1:%d' % options.port, flush=True)
