@@ -122,8 +122,8 @@ namespace Quarevan.Live.Tests
 		[Fact]
 		public void LoginChecksTheUserWithTheServer()
 		{
-			foreach(string name in Application.UserAppDataRegistry.GetValueNames()){
-				Application.UserAppDataRegistry.DeleteValue(name);
+			foreach(string name in new string[] {"Email", "UserGuid", "UserName"}){
+				Application.UserAppDataRegistry.DeleteValue(name, false);
 			}
 			Live live = Build();
 			Answer(live, "menuItem2_Click", Click("OK", "Email=anna@example.com", "Password=wrong"), Message, Click("Cancel"));
