@@ -16,7 +16,7 @@ options = args.parse_args()
 
 users = {}  # guid -> [email, password, username]
 for line in open(os.path.join(os.path.dirname(os.path.abspath(__file__)), 'users.txt')):
-    if line.strip():
+    if line.strip() and not line.startswith('#'):
         users[str(uuid.uuid5(uuid.NAMESPACE_URL, line.split()[0]))] = line.split()
 points = {}  # username -> [current, peak]
 lock = threading.Lock()
