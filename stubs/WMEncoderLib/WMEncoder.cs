@@ -78,7 +78,7 @@ namespace WMEncoderLib
 
 	class SourceGroup : IWMEncSourceGroup
 	{
-		public Source[] Sources = new Source[3];
+		public Source[] Sources = new Source[2];
 		public WMEncProfile2 Profile;
 		public IWMEncSource AddSource(WMENC_SOURCE_TYPE enumSrcType) { return Sources[(int)enumSrcType - 1] = new Source(); }
 		public IWMEncSource get_Source(WMENC_SOURCE_TYPE enumSrcType, short iIndex) { return Sources[(int)enumSrcType - 1]; }
