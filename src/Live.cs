@@ -401,7 +401,7 @@ namespace Quarevan.Live
 					}else if(adTimeTracker == 0){
 						(encoder).SendScript(0, "EVENT", "AdBreak1");
 						(encoder).SendScript(0, "OPENEVENT", "AdBreak1");
-						countdownLbl.Text = "Ad Playing: " + Convert.ToString(restartTime);
+						this.SetText(countdownLbl, "Ad Playing: " + Convert.ToString(restartTime));
 						adTimeTracker--;
 						adTimer.Dispose();
 						adTimer = null;
@@ -409,7 +409,7 @@ namespace Quarevan.Live
 
 					}else if(adTimeTracker >= 0){
 						adTimeTracker--;
-						countdownLbl.Text = "Next Ad: " + Convert.ToString(adTimeTracker);
+						this.SetText(countdownLbl, "Next Ad: " + Convert.ToString(adTimeTracker));
 					}
 				}
 			}
@@ -419,14 +419,14 @@ namespace Quarevan.Live
 			if(restartTracker == -1){
 				restartTracker = restartTime;
 			}else if(restartTracker == 0){
-				countdownLbl.Text = "Next Ad: " + Convert.ToString(adTimeTracker);
+				this.SetText(countdownLbl, "Next Ad: " + Convert.ToString(adTimeTracker));
 				restartTracker--;
 				restartTimer.Dispose();
 				restartTimer = null;
 				adTimer = new System.Threading.Timer(new System.Threading.TimerCallback( this.Fire_Ad), encoder, 1000, 1000 );
 			}else if(restartTracker >= 0){
 				restartTracker--;
-				countdownLbl.Text	= "Ad Playing: "+ Convert.ToString(restartTracker);
+				this.SetText(countdownLbl, "Ad Playing: "+ Convert.ToString(restartTracker));
 			}
 			
 		}
@@ -434,9 +434,19 @@ namespace Quarevan.Live
 		private void Fire_StatUpdate(Object sender){
 			String GUID = (String)Convert.ToString(Application.UserAppDataRegistry.GetValue("UserGuid"));
 			Services.PubStats.PubStats stats = new Quarevan.Live.Services.PubStats.PubStats();
-			currentViewersLbl.Text = Convert.ToString(stats.GetCurrentUsers(Convert.ToString(GUID)));
-			peakViewersLbl.Text = Convert.ToString(stats.GetPeakUsers(Convert.ToString(Application.UserAppDataRegistry.GetValue("UserGuid"))));
+			this.SetText(currentViewersLbl, Convert.ToString(stats.GetCurrentUsers(Convert.ToString(GUID))));
+			this.SetText(peakViewersLbl, Convert.ToString(stats.GetPeakUsers(Convert.ToString(Application.UserAppDataRegistry.GetValue("UserGuid")))));
 			
+		}
+
+		// The timers call from the thread pool: the labels are set on the form's thread.
+		private void SetText(Label label, String text)
+		{
+			if(this.InvokeRequired){
+				this.BeginInvoke(new Action<Label, String>(this.SetText), label, text);
+			}else{
+				label.Text = text;
+			}
 		}
 
 		private void menuItem8_Click(object sender, System.EventArgs e)

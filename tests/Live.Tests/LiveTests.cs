@@ -35,6 +35,7 @@ namespace Quarevan.Live.Tests
 			Set(live, "adTimeTracker", -1);
 			Set(live, "restartTracker", -1);
 			Call(live, "InitializeComponent");
+			live.Handle.ToString();
 			Call(live, "form1_Load", null, EventArgs.Empty);
 			return live;
 		}
@@ -100,9 +101,14 @@ namespace Quarevan.Live.Tests
 			Answer(live, "menuItem8_Click", Click("OK", "TitleBox=Evening news", "DescriptionBox=From the studio"));
 		}
 
+		// Fire_StatUpdate as statTimer calls it, from the thread pool.
 		static int Counts(Live live)
 		{
-			Call(live, "Fire_StatUpdate", (object)null);
+			int thread = 0;
+			Control(live, "currentViewersLbl").TextChanged += delegate { thread = System.Threading.Thread.CurrentThread.ManagedThreadId; };
+			System.Threading.Tasks.Task.Run(() => Call(live, "Fire_StatUpdate", (object)null)).Wait();
+			Application.DoEvents();
+			Assert.Equal(System.Threading.Thread.CurrentThread.ManagedThreadId, thread);
 			return int.Parse(Control(live, "currentViewersLbl").Text) * 100 + int.Parse(Control(live, "peakViewersLbl").Text);
 		}
 
