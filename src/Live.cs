@@ -457,8 +457,6 @@ namespace Quarevan.Live
 
 				if(result == DialogResult.OK){
 					Encode();
-				}else{
-					menuItem8_Click(sender, e);
 				}
 			}else{
 				Encode();

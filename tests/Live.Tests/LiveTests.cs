@@ -150,7 +150,9 @@ namespace Quarevan.Live.Tests
 		{
 			Application.UserAppDataRegistry.DeleteValue("Profile", false);
 			Live live = LoggedIn();
-			Answer(live, "menuItem8_Click", Click("Cancel"), Click("OK", "TitleBox=Evening news", "DescriptionBox=From the studio"));
+			Answer(live, "menuItem8_Click", Click("Cancel"));
+			Assert.Equal("Start", Control(live, "Start").Text);
+			StartBroadcast(live);
 			Assert.Contains("encoder: start profile=Low audio=Line In video=USB Camera title=Evening news description=From the studio push=live.quarevan.com/anna user=live_stream", output.ToString());
 			Assert.Equal("Stop", Control(live, "Start").Text);
 			Assert.Equal("Online", Control(live, "groupBox1").Text);
