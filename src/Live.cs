@@ -536,19 +536,24 @@ namespace Quarevan.Live
 		}
 		private void form1_Load(object sender, System.EventArgs e)
 		{
-			if(CheckVersion()){
-				this.adTime = Convert.ToInt32(GetTime())/1000;
-				this.restartTime = 20;
-				encoder = new WMEncoderClass();
-				encoder.OnAcquireCredentials += new _IWMEncoderEvents_OnAcquireCredentialsEventHandler(this.encoder_OnAcquireCredentials);
-				mySources = new Sources();
-				mySettings = new VideoSettings();
-			}else{
-				DialogResult check = MessageBox.Show("This application's version is out of date. Click 'Ok' to download the latest version");
-				if(check == DialogResult.OK){
-					System.Diagnostics.Process.Start("http://www.quarevan.com/live.aspx");
-					this.Close();
+			try{
+				if(CheckVersion()){
+					this.adTime = Convert.ToInt32(GetTime())/1000;
+					this.restartTime = 20;
+					encoder = new WMEncoderClass();
+					encoder.OnAcquireCredentials += new _IWMEncoderEvents_OnAcquireCredentialsEventHandler(this.encoder_OnAcquireCredentials);
+					mySources = new Sources();
+					mySettings = new VideoSettings();
+				}else{
+					DialogResult check = MessageBox.Show("This application's version is out of date. Click 'Ok' to download the latest version");
+					if(check == DialogResult.OK){
+						System.Diagnostics.Process.Start("http://www.quarevan.com/live.aspx");
+						this.Close();
+					}
 				}
+			}catch(WebException ex){
+				MessageBox.Show("The server can't be reached: " + ex.Message);
+				this.Close();
 			}
 		}	
 
@@ -621,7 +626,11 @@ namespace Quarevan.Live
 			if(Application.UserAppDataRegistry.GetValue("UserGuid") != null){
 				String guid = Convert.ToString(Application.UserAppDataRegistry.GetValue("UserGuid"));
 				Services.PublishingPoint.PublishingPoint pp = new Quarevan.Live.Services.PublishingPoint.PublishingPoint();
-				pp.Delete(guid);
+				try{
+					pp.Delete(guid);
+				}catch(WebException){
+					// the program closes all the same
+				}
 			}
 		}
 

@@ -26,7 +26,7 @@ namespace Quarevan.Live.Tests
 		static Control Control(Live live, string name) { return (Control)Get(live, name); }
 
 		// The form as Live() makes it, less the profile check, then loaded as Application.Run loads it.
-		static Live Build()
+		static Live Build(params Func<Form, Action>[] steps)
 		{
 			Console.SetOut(output = new StringWriter());
 			Live live = (Live)FormatterServices.GetUninitializedObject(typeof(Live));
@@ -36,7 +36,7 @@ namespace Quarevan.Live.Tests
 			Set(live, "restartTracker", -1);
 			Call(live, "InitializeComponent");
 			live.Handle.ToString();
-			Call(live, "form1_Load", null, EventArgs.Empty);
+			Answer(live, "form1_Load", steps);
 			return live;
 		}
 
@@ -236,9 +236,18 @@ namespace Quarevan.Live.Tests
 		[Fact]
 		public void LoadReadsTheAdTimeAndMakesTheEncoder()
 		{
-			Live live = Build();
+			Live live = LoggedIn();
 			Assert.Equal(3, Get(live, "adTime"));
 			Assert.IsType<WMEncoderClass>(Get(live, "encoder"));
+			IWebProxy proxy = WebRequest.DefaultWebProxy;
+			WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:9");
+			try{
+				live = Build(Message);
+			}finally{
+				WebRequest.DefaultWebProxy = proxy;
+			}
+			Assert.StartsWith("The server can't be reached: ", message);
+			Assert.True(live.IsDisposed);
 		}
 	}
 }
