@@ -419,7 +419,7 @@ namespace Quarevan.Live
 			if(restartTracker == -1){
 				restartTracker = restartTime;
 			}else if(restartTracker == 0){
-				this.SetText(countdownLbl, "Next Ad: " + Convert.ToString(adTimeTracker));
+				this.SetText(countdownLbl, "Next Ad: " + Convert.ToString(adTime));
 				restartTracker--;
 				restartTimer.Dispose();
 				restartTimer = null;

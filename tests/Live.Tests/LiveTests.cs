@@ -184,7 +184,7 @@ namespace Quarevan.Live.Tests
 			System.Threading.Thread.Sleep(200);
 			Set(live, "restartTracker", 0);
 			Call(live, "Fire_Restart", encoder);
-			Assert.Equal("Next Ad: -1", Control(live, "countdownLbl").Text);
+			Assert.Equal("Next Ad: 3", Control(live, "countdownLbl").Text);
 			Assert.NotNull(Get(live, "adTimer"));
 			Call(live, "menuItem8_Click", null, EventArgs.Empty);
 		}
