@@ -395,12 +395,12 @@ namespace Quarevan.Live
 		{
 			if(sender != null){
 				WMEncoder encoder = (WMEncoder) sender;
-				if((encoder).RunState == WMENC_ENCODER_STATE.WMENC_ENCODER_RUNNING){
+				if(encoder.RunState == WMENC_ENCODER_STATE.WMENC_ENCODER_RUNNING){
 					if(adTimeTracker == -1){
 						adTimeTracker = adTime;
 					}else if(adTimeTracker == 0){
-						(encoder).SendScript(0, "EVENT", "AdBreak1");
-						(encoder).SendScript(0, "OPENEVENT", "AdBreak1");
+						encoder.SendScript(0, "EVENT", "AdBreak1");
+						encoder.SendScript(0, "OPENEVENT", "AdBreak1");
 						this.SetText(countdownLbl, "Ad Playing: " + Convert.ToString(restartTime));
 						adTimeTracker--;
 						adTimer.Dispose();
@@ -481,12 +481,12 @@ namespace Quarevan.Live
 				encoder.Start();
 				view.StartView(cookie);
 				this.Start.Text = "Stop";
-				(this.menuItem8).Text = "Stop Broadcast";
+				this.menuItem8.Text = "Stop Broadcast";
 				this.groupBox1.Text = "Online";
 				this.ViewBroadcast.Enabled = true;
 				this.LaunchMap.Enabled = true;
-				(this.menuItem10).Enabled = true;
-				(this.menuItem9).Enabled = true;
+				this.menuItem10.Enabled = true;
+				this.menuItem9.Enabled = true;
 				adTimer = new System.Threading.Timer(new System.Threading.TimerCallback( this.Fire_Ad ), encoder, 1000, 1000);
 				statTimer = new System.Threading.Timer(new System.Threading.TimerCallback( this.Fire_StatUpdate ), null, 0, 10000);
 			}else{
@@ -503,7 +503,7 @@ namespace Quarevan.Live
 				restartTracker = -1;
 				countdownLbl.Text = "";
 				this.Start.Text = "Start";
-				(this.menuItem8).Text = "Start Broadcast";
+				this.menuItem8.Text = "Start Broadcast";
 				this.groupBox1.Text = "Not online";
 			}
 		}
@@ -571,9 +571,9 @@ namespace Quarevan.Live
 					String email = Convert.ToString(Application.UserAppDataRegistry.GetValue("Email"));
 					statusBar1.Text = "Logged in as: " + email;
 					this.Login.Enabled = false;
-					(this.menuItem2).Enabled = false;
+					this.menuItem2.Enabled = false;
 					this.Start.Enabled = true;
-					(this.menuItem8).Enabled = true;
+					this.menuItem8.Enabled = true;
 				}
 			}
 				
