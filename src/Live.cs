@@ -432,9 +432,9 @@ namespace Quarevan.Live
 		}
 
 		private void Fire_StatUpdate(Object sender){
-			String GUID = (String)Convert.ToString(Application.UserAppDataRegistry.GetValue("UserGuid"));
+			String GUID = Convert.ToString(Application.UserAppDataRegistry.GetValue("UserGuid"));
 			Services.PubStats.PubStats stats = new Quarevan.Live.Services.PubStats.PubStats();
-			this.SetText(currentViewersLbl, Convert.ToString(stats.GetCurrentUsers(Convert.ToString(GUID))));
+			this.SetText(currentViewersLbl, Convert.ToString(stats.GetCurrentUsers(GUID)));
 			this.SetText(peakViewersLbl, Convert.ToString(stats.GetPeakUsers(Convert.ToString(Application.UserAppDataRegistry.GetValue("UserGuid")))));
 			
 		}
