@@ -435,7 +435,7 @@ namespace Quarevan.Live
 			String GUID = Convert.ToString(Application.UserAppDataRegistry.GetValue("UserGuid"));
 			Services.PubStats.PubStats stats = new Quarevan.Live.Services.PubStats.PubStats();
 			this.SetText(currentViewersLbl, Convert.ToString(stats.GetCurrentUsers(GUID)));
-			this.SetText(peakViewersLbl, Convert.ToString(stats.GetPeakUsers(Convert.ToString(Application.UserAppDataRegistry.GetValue("UserGuid")))));
+			this.SetText(peakViewersLbl, Convert.ToString(stats.GetPeakUsers(GUID)));
 			
 		}
 
